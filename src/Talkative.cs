@@ -146,6 +146,9 @@ namespace ZENTETRA
             // size.
             canvasRectTransform.localScale = new Vector3();
             canvas.SetActive(true);
+            // A dialogue without a question hides the next button when it ends, so it is shown
+            // again here.
+            nextButton.SetActive(true);
             talkingNameText.text = talkingName;
             for (float t = 0; t < canvasAppearTime; t += Time.deltaTime)
             {
@@ -357,6 +360,7 @@ namespace ZENTETRA
         {
             // Fewer than 50 of inventory slot 1 means the witch refuses. Her buttons are cleared,
             // the refusal phrases at index 2 are shown, and she leaves after the dialogue ends.
+            // Otherwise the chosen answer's own follow-up phrases are shown.
             if (petr.inventory[1] < 50)
             {
                 for (int i = 0; i < currentDialogue.Question.Answers.Count; i++)
@@ -375,6 +379,7 @@ namespace ZENTETRA
                 GetComponent<NPC>().isTeamed = true;
                 gameObject.transform.position = new Vector3(0, -6, 0);
                 StartCoroutine(GetComponent<NPC>().Mine());
+                currentDialoguePhrasesAfterQuestion = JsonUtility.FromJson<SerializableList<string>>(currentDialogue.PhrasesAfterQuestionJson[AnswerNumber]).List;
             }
         }
         public void DestroyWitch()

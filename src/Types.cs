@@ -31,7 +31,9 @@ namespace ZENTETRA
     public enum MineralResourceType
     {
         Stone,
-        Wood
+        Wood,
+        Bone,
+        Cristal
     }
     /// <summary>
     /// Passed to EndGame: Bad when the base falls, Neutral from the plague gamble, Good after the
