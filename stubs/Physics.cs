@@ -13,15 +13,14 @@ namespace UnityEngine
         internal virtual float Radius => 0;
 
         /// <summary>
-        /// Both shapes are rounded boxes, so any two overlap when the distance between their centres
-        /// is within the summed box, rounded by the summed radii.
+        /// Both shapes are rounded boxes, so two overlap when the distance between their centres is
+        /// within the summed box, rounded by the summed radii.
         /// </summary>
-        internal bool Overlaps(Vector2 centre, Vector2 halfSize, float radius)
+        internal static bool Overlap(Vector2 centre, Collider2D a, Vector2 otherCentre, Vector2 halfSize, float radius)
         {
-            Vector2 d = (Vector2)transform.position - centre;
-            float x = Math.Max(Math.Abs(d.x) - HalfSize.x - halfSize.x, 0);
-            float y = Math.Max(Math.Abs(d.y) - HalfSize.y - halfSize.y, 0);
-            return new Vector2(x, y).magnitude <= Radius + radius;
+            float x = Math.Max(Math.Abs(centre.x - otherCentre.x) - a.HalfSize.x - halfSize.x, 0);
+            float y = Math.Max(Math.Abs(centre.y - otherCentre.y) - a.HalfSize.y - halfSize.y, 0);
+            return x * x + y * y <= (a.Radius + radius) * (a.Radius + radius);
         }
     }
 
@@ -50,7 +49,7 @@ namespace UnityEngine
 
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius)
         {
-            return Active().Where(c => c.Overlaps(point, new Vector2(), radius)).ToArray();
+            return Active().Where(c => Collider2D.Overlap(c.transform.position, c, point, new Vector2(), radius)).ToArray();
         }
 
         private static List<Collider2D> Active()
@@ -69,13 +68,14 @@ namespace UnityEngine
                 body.transform.position += (Vector3)(body.velocity * Time.deltaTime);
             }
             List<Collider2D> colliders = Active();
+            Vector2[] centres = colliders.Select(c => (Vector2)c.transform.position).ToArray();
             var touching = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < colliders.Count; i++)
             {
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     Collider2D a = colliders[i], b = colliders[j];
-                    if (a.gameObject != b.gameObject && a.Overlaps(b.transform.position, b.HalfSize, b.Radius))
+                    if (a.gameObject != b.gameObject && Collider2D.Overlap(centres[i], a, centres[j], b.HalfSize, b.Radius))
                     {
                         touching.Add((a, b));
                     }
