@@ -160,7 +160,7 @@ namespace UnityEngine
         {
             this.name = name;
             AddComponent(types.Contains(typeof(RectTransform)) ? typeof(RectTransform) : typeof(Transform));
-            foreach (Type type in types.Where(t => t != typeof(RectTransform)))
+            foreach (Type type in types.Where(t => !typeof(Transform).IsAssignableFrom(t)))
             {
                 AddComponent(type);
             }
