@@ -278,7 +278,7 @@ namespace UnityEngine
 
         public Vector3 localScale { get => scale; set => scale = value; }
 
-        public Transform parent { get => parentTransform; set => SetParent(value); }
+        public Transform parent => parentTransform;
 
         public int childCount => children.Count;
 
@@ -324,11 +324,7 @@ namespace UnityEngine
         internal bool stopped;
     }
 
-    public class YieldInstruction
-    {
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
 
