@@ -200,15 +200,17 @@ namespace ZENTETRA
                 nearestMineralResource = nearestMineralResourceAsGameObject.GetComponent<MineralResource>();
             }
 
-            foreach (GameObject i in mineralResourcesAsGameObjects)
+            foreach (GameObject i in mineralResourcesAsGameObjects.ToArray())
             {
                 if (i == null) 
                 {
                     mineralResourcesAsGameObjects.Remove(i);
+                    continue;
                 }
 
-                // Any resource closer than the current nearest one replaces it.
-                if ((i.transform.position - transform.position).magnitude < (nearestMineralResourceAsGameObject.transform.position - transform.position).magnitude)
+                // Any resource closer than the current nearest one, or than a destroyed one,
+                // replaces it.
+                if (nearestMineralResourceAsGameObject == null || (i.transform.position - transform.position).magnitude < (nearestMineralResourceAsGameObject.transform.position - transform.position).magnitude)
                 {
                     nearestMineralResourceAsGameObject = i;
                     nearestMineralResource = nearestMineralResourceAsGameObject.GetComponent<MineralResource>();

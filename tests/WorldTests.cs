@@ -29,6 +29,15 @@ namespace ZENTETRA.Tests
             Play.Do("wait 0.4");
             Assert.True(stone == null);
             Assert.Contains("text StoneCount: 3", Play.Do("release", "wait 0.1", "show"));
+
+            // Of two stones in reach, one is removed while tracked: he mines the other.
+            MineralResource[] two = resources.Where(r => r != null && r.Type == MineralResourceType.Stone).Take(2).ToArray();
+            two[1].transform.position = petya.transform.position = two[0].transform.position;
+            Play.Do("wait 0.1");
+            two[0].gameObject.SendMessage("DestroyGameObject");
+            Play.Do("press", "wait 0.4");
+            Assert.Equal(4, petya.inventory[0]);
+            Assert.Equal(0, Engine.Exceptions);
         }
 
         private static NPC Arrive(string name, float x)
