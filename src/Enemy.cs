@@ -113,15 +113,14 @@ namespace ZENTETRA
         }
 
         /// <summary>
-        /// The old speed is restored after the delay; overlapping slow-downs restore whatever speed
-        /// was current when each one began.
+        /// The multiplier is divided out again after the delay, so overlapping slow-downs stack and
+        /// the speed is whole again once all of them have ended.
         /// </summary>
         private IEnumerator SlowDownCoroutine(float multiplier, float time)
         {
-            float speed = this.speed;
             this.speed *= multiplier;
             yield return new WaitForSeconds(time);
-            this.speed = speed;
+            this.speed /= multiplier;
         }
     }
 }

@@ -55,6 +55,11 @@ namespace ZENTETRA.Tests
             Assert.Equal(7, enemy.HP);
             Assert.Equal(0.64f, enemy.speed, 3);
             Assert.True(shot == null);
+            // A second stone within the three seconds slows it further; both wear off.
+            Play.Do("wait 1");
+            Object.Instantiate(stone, enemy.transform.position, Quaternion.identity, Play.Named("Towers").transform);
+            Play.Do("wait 0.1");
+            Assert.Equal(0.512f, enemy.speed, 3);
             Play.Do("wait 3");
             Assert.Equal(0.8f, enemy.speed, 3);
         }
