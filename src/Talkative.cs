@@ -276,8 +276,7 @@ namespace ZENTETRA
         public void AnswerQuestion(int answerNumber) 
         {
             AnswerNumber = answerNumber;
-            // Answers beyond the Actions list trigger no action, but the later lookup in Actions
-            // still indexes it directly.
+            // Answers beyond the Actions list trigger no action.
             if (currentDialogue.Question.Actions.Count >= AnswerNumber + 1)
             {
                 questionActionsByItNumber[currentDialogue.Question.Actions[answerNumber]].Invoke();
@@ -290,7 +289,7 @@ namespace ZENTETRA
             nextButton.SetActive(true);
             // Action 5 is TeamWithWitch, which loads its own follow-up phrases, so loading the
             // default ones here is skipped.
-            if (currentDialogue.Question.Actions[answerNumber] == 5) 
+            if (currentDialogue.Question.Actions.Count >= AnswerNumber + 1 && currentDialogue.Question.Actions[answerNumber] == 5) 
             {
                 return;
             }
