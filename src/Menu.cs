@@ -10,17 +10,20 @@ namespace ZENTETRA
     {
         [SerializeField]
         private GameObject music;
+        private static GameObject keptMusic;
 
 		public void Play()
         {
 			SceneManager.LoadScene(1);
 			// Keeps the music object alive across the scene change, so it carries on into the
-			// game.
+			// game; GoToMenu lets it go, as the menu brings its own.
 			DontDestroyOnLoad(music);
+			keptMusic = music;
         }
 
 		public void GoToMenu()
         {
+			Destroy(keptMusic);
 			SceneManager.LoadScene(0);
         }
 
