@@ -98,9 +98,9 @@ namespace ZENTETRA
                 // spawning one enemy after the wave has ended.
                 if (!waveOn) break;																						     // Спавн происходит только во время волны.
                 // Random.Range with int arguments excludes the upper bound, so wave 1 always picks
-                // index 0 and wave n picks from the first n - 1 entries. The x position is an
-                // integer from -7 to 8.
-                GameObject enemy = Instantiate(enemyList[Random.Range(0, waveNumber - 1)], new Vector3(Random.Range(8, -8), 6, 0), Quaternion.identity, enemyContainer);
+                // index 0 and wave n picks from the first n entries. The x position is an integer
+                // from -7 to 8.
+                GameObject enemy = Instantiate(enemyList[Random.Range(0, waveNumber)], new Vector3(Random.Range(8, -8), 6, 0), Quaternion.identity, enemyContainer);
                 // Wave 1 keeps base speed (factor 1.0); each later wave adds 0.1, so wave 5 moves
                 // at 1.4 times base speed.
                 enemy.GetComponent<Enemy>().speed *= (waveNumber * 0.1f) + 0.9f;  // С каждой волной враг мелкие враги двигаются быстрее

@@ -23,6 +23,8 @@ namespace ZENTETRA.Tests
             Play.Do("click В меню", "wait 0.1");
             Assert.True(Play.Find<Spawner>() == null);
             Assert.Contains("text Label: Играть", Play.Do("show"));
+            // The menu brings its own music, so the one kept for the game is gone.
+            Assert.Single(Engine.Live<AudioSource>());
 
             Play.Do("click Exit");
             Assert.True(Engine.Quitting);
@@ -44,8 +46,11 @@ namespace ZENTETRA.Tests
             Assert.False(Play.Named("DialogueCanvas").activeSelf);
             Assert.Equal("Первая волна начнётся через", Play.Text("WaveText"));
 
-            // Petr's question, as Spawner asks it in the later breaks, after a dialogue without one.
-            Play.Named("Petr").GetComponent<Talkative>().StartDialogue(2);
+            // Petr's question, as Spawner asks it in the later breaks, after a dialogue without one;
+            // here "Не буду" has no action, so only its follow-up phrases follow.
+            Talkative petr = Play.Named("Petr").GetComponent<Talkative>();
+            Play.Field<List<Dialogue>>(petr, "dialogues")[2].Question.Actions.RemoveAt(1);
+            petr.StartDialogue(2);
             string screen = Play.Do("wait 3", "click Далее", "wait 4", "show");
             Assert.Contains("text Phrase: Выпьешь его?", screen);
             Assert.Contains("text Label: Выпью", screen);
@@ -96,7 +101,7 @@ namespace ZENTETRA.Tests
                 "Пятая волна начнётся через", "Пятая волна",
             }, titles);
             Assert.Equal(new[] { "KindSceleton after Вторая волна", "KindWitch after Третья волна" }, kindArrivals);
-            Assert.Equal(4, enemyTypes.Count);
+            Assert.Equal(5, enemyTypes.Count);
             Assert.Equal("Победа! Все волны отбиты", Play.Text("GameOverText"));
             Assert.Equal(0, Engine.Exceptions);
         }
