@@ -97,9 +97,9 @@ namespace ZENTETRA
         /// The first hit lands after a tenth of the period, then repeats every period while
         /// isAttacking is true.
         /// </summary>
-        private IEnumerator Attack(int damage, float speed)
+        private IEnumerator Attack(int damage, float period)
         {
-            yield return new WaitForSeconds(speed * 0.1f);
+            yield return new WaitForSeconds(period * 0.1f);
 
             while (true)
             {
@@ -107,7 +107,7 @@ namespace ZENTETRA
                 {
                     animator.Play("Base Layer." + type.ToString() + " Attacking", 0, 0.0f);
                     structure.hp -= damage;
-                    yield return new WaitForSeconds(speed);
+                    yield return new WaitForSeconds(period);
                 }
             }
         }
