@@ -357,10 +357,10 @@ namespace ZENTETRA
         }
         public IEnumerator TeamWithWitchCoroutine()
         {
-            // Fewer than 50 of inventory slot 1 means the witch refuses. Her buttons are cleared,
+            // Fewer than 50 wood means the witch refuses. Her buttons are cleared,
             // the refusal phrases at index 2 are shown, and she leaves after the dialogue ends.
             // Otherwise the chosen answer's own follow-up phrases are shown.
-            if (petr.inventory[1] < 50)
+            if (petr.inventory[(int)MineralResourceType.Wood] < 50)
             {
                 for (int i = 0; i < currentDialogue.Question.Answers.Count; i++)
                 {
