@@ -23,7 +23,7 @@ namespace ZENTETRA
 
         private void Update()
         {
-            hpSlider.value = (float)hp / (float)maxHP;
+            hpSlider.value = (float)hp / maxHP;
             // This is checked every frame, so EndGame keeps being called for as long as hp stays
             // at or below zero.
             if (hp <= 0)
