@@ -12,12 +12,12 @@ namespace ZENTETRA
 
         public void PlayAudioClip(AudioClip audioClip)
         {
-            GameObject a = Instantiate(sound, transform);
-            a.GetComponent<AudioSource>().clip = audioClip;
-            a.GetComponent<AudioSource>().Play();
+            GameObject soundObject = Instantiate(sound, transform);
+            soundObject.GetComponent<AudioSource>().clip = audioClip;
+            soundObject.GetComponent<AudioSource>().Play();
             // The extra 3 seconds keep the child alive after the clip ends; the sound prefab needs
             // an AudioSource and an AutoDestroy.
-            a.GetComponent<AutoDestroy>().LifeTime = audioClip.length + 3.0f;
+            soundObject.GetComponent<AutoDestroy>().LifeTime = audioClip.length + 3.0f;
         }
     }
 }

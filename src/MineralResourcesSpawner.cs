@@ -18,10 +18,10 @@ namespace ZENTETRA
         {
 			for (int i = 0; i < count; i++)
 			{
-				GameObject a = Instantiate(mineralResource, transform);
+				GameObject spawnedResource = Instantiate(mineralResource, transform);
 				// Random.Range on floats draws inside the rectangle bounds; z is 0 so the
 				// resources lie on the 2D plane.
-				a.transform.position = new Vector3(Random.Range(leftBottomSpawnAreaPoint.x, rightUpSpawnAreaPoint.x), Random.Range(leftBottomSpawnAreaPoint.y, rightUpSpawnAreaPoint.y), 0.0f);
+				spawnedResource.transform.position = new Vector3(Random.Range(leftBottomSpawnAreaPoint.x, rightUpSpawnAreaPoint.x), Random.Range(leftBottomSpawnAreaPoint.y, rightUpSpawnAreaPoint.y), 0.0f);
 			}
 		}
 	}

@@ -134,9 +134,9 @@ namespace ZENTETRA
                 // subtracted after spawning.
                 if (Input.GetMouseButtonDown(0) && Physics.Raycast(pos, new Vector3(0.0f, 0.0f, 1.0f)) && count == 0 && isEditPlacement && canPlace)
                 {
-                    GameObject a = Instantiate(placingTower, towersContainer);
+                    GameObject placedTower = Instantiate(placingTower, towersContainer);
                     // The +10 z cancels the camera's -10 offset so the tower ends up at z 0.
-                    a.transform.position = petyaCamera.ScreenToWorldPoint(Input.mousePosition) + new Vector3(0.0f, 0.0f, 10.0f);
+                    placedTower.transform.position = petyaCamera.ScreenToWorldPoint(Input.mousePosition) + new Vector3(0.0f, 0.0f, 10.0f);
 
                     for (int i = 0; i < System.Enum.GetNames(typeof(MineralResourceType)).Length; i++)
                     {
