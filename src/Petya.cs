@@ -188,6 +188,9 @@ namespace ZENTETRA
 		/// </summary>
 		private void UpdateMineralResources()
 		{
+			// Used-up resources never raise a trigger exit, so their null entries are cleared here
+			// first.
+			mineralResourcesAsGameObjects.RemoveAll(i => i == null);
 			if (mineralResourcesAsGameObjects.Count == 0)
 			{
                 nearestMineralResourceAsGameObject = null;
@@ -200,17 +203,10 @@ namespace ZENTETRA
                 nearestMineralResource = nearestMineralResourceAsGameObject.GetComponent<MineralResource>();
             }
 
-            foreach (GameObject i in mineralResourcesAsGameObjects.ToArray())
+            foreach (GameObject i in mineralResourcesAsGameObjects)
             {
-                if (i == null) 
-                {
-                    mineralResourcesAsGameObjects.Remove(i);
-                    continue;
-                }
-
-                // Any resource closer than the current nearest one, or than a destroyed one,
-                // replaces it.
-                if (nearestMineralResourceAsGameObject == null || (i.transform.position - transform.position).magnitude < (nearestMineralResourceAsGameObject.transform.position - transform.position).magnitude)
+                // Any resource closer than the current nearest one replaces it.
+                if ((i.transform.position - transform.position).magnitude < (nearestMineralResourceAsGameObject.transform.position - transform.position).magnitude)
                 {
                     nearestMineralResourceAsGameObject = i;
                     nearestMineralResource = nearestMineralResourceAsGameObject.GetComponent<MineralResource>();
